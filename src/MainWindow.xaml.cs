@@ -23,7 +23,8 @@ namespace WpfApplication1
         /// </summary>
         protected XAMPivotFilterHelper<Person> FilterHelper;
 
-        private ManualResetEvent _mre;
+        // The helper's current event, the one ExpandHierarchy waits on.
+        private ManualResetEvent _mre => this.FilterHelper._mre;
 
         public MainWindow()
         {

@@ -18,7 +18,7 @@ namespace WpfApplication1
         /// LoadFilterMembersCompleted lambdas read the field when the event fires, so they signal
         /// whichever instance is current at that moment.
         /// </summary>
-        private ManualResetEvent _mre;
+        internal ManualResetEvent _mre;
         public Infragistics.Olap.FlatData.FlatDataSource FlatDataSource { get; set; }
 
         /// <summary>
