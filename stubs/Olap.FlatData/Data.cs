@@ -138,11 +138,6 @@ namespace Infragistics.Olap.Data
 
     public class Cell
     {
-        internal Cell(List<int> itemsIndexes)
-        {
-            this.ItemsIndexes = itemsIndexes;
-        }
-
-        internal List<int> ItemsIndexes { get; private set; }
+        internal List<int> ItemsIndexes { get; } = new List<int>();
     }
 }

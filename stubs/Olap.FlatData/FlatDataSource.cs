@@ -85,9 +85,13 @@ namespace Infragistics.Olap.FlatData
             {
                 for (int c = 0; c < columnValues.Count; c++)
                 {
-                    cells[r, c] = new Cell(passing.Where(i => Equals(row.GetValue(this._items[i]), rowValues[r])
-                        && Equals(column.GetValue(this._items[i]), columnValues[c])).ToList());
+                    cells[r, c] = new Cell();
                 }
+            }
+
+            foreach (int i in passing)
+            {
+                cells[rowValues.IndexOf(row.GetValue(this._items[i])), columnValues.IndexOf(column.GetValue(this._items[i]))].ItemsIndexes.Add(i);
             }
 
             this.Result = new Result(cells);
