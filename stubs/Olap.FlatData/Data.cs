@@ -17,7 +17,7 @@ namespace Infragistics.Olap.Data
 
     public interface IFilterViewModel : IAreaItemViewModel
     {
-        /// <summary>Raised each time one of its members is expanded, once its children are loaded.</summary>
+        /// <summary>Raised when an expand loads one of its members' children, and only then.</summary>
         event EventHandler LoadFilterMembersCompleted;
 
         IList<IFilterMember> FilterMembers { get; }

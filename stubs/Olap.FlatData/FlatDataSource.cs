@@ -215,7 +215,7 @@ namespace Infragistics.Olap.FlatData
             }
         }
 
-        /// <summary>Each time it turns true, loads the children if they were not, then tells the view model.</summary>
+        /// <summary>When it turns true and the children are not loaded, loads them, then tells the view model.</summary>
         public bool IsExpanded
         {
             get
@@ -237,9 +237,8 @@ namespace Infragistics.Olap.FlatData
                     this.FilterMembers = (this._isAll ? this._viewModel.Values() : new List<object>())
                         .Select(v => (IFilterMember)new FilterMember(this._viewModel, Convert.ToString(v, CultureInfo.InvariantCulture), v, false) { IsSelected = this._isSelected })
                         .ToList();
+                    this._viewModel.OnLoadFilterMembersCompleted();
                 }
-
-                this._viewModel.OnLoadFilterMembersCompleted();
             }
         }
     }
