@@ -42,12 +42,16 @@ namespace WpfApplication1
                 filter.IsSelected = set;
             }
 
-            // The member is expanded before recursing so that its children get loaded. WaitOne
-            // blocks the calling thread until Set is called on the current event.
+            // The member is expanded before recursing so that its children get loaded. Only a load
+            // raises the completed event, so WaitOne, which blocks the calling thread until Set is
+            // called on the current event, runs only while the children are not loaded yet.
             if (!filter.IsExpanded)
             {
                 filter.IsExpanded = true;
-                this._mre.WaitOne(); // Wait for the change.result to emit
+                if (filter.FilterMembers == null)
+                {
+                    this._mre.WaitOne(); // Wait for the change.result to emit
+                }
             }
 
             foreach (IFilterMember member in filter.FilterMembers)
@@ -104,10 +108,16 @@ namespace WpfApplication1
                 filter.IsExpanded = value;
             }
 
-            // The method waits only when children are not loaded yet. If FilterMembers is still
-            // null after the wait, the loop below throws.
+            // The method waits only when children are not loaded yet. A collapse loads nothing, so
+            // a member never loaded has nothing to collapse. If FilterMembers is still null after
+            // the wait, the loop below throws.
             if (filter.FilterMembers == null)
             {
+                if (!value)
+                {
+                    return;
+                }
+
                 this._mre.WaitOne(); // Wait for the change.result to emit
             }
 

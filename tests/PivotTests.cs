@@ -4,6 +4,7 @@ namespace WpfApplication1.Tests
     using System.Collections.ObjectModel;
     using System.ComponentModel;
     using System.Linq;
+    using System.Threading.Tasks;
     using Infragistics.Olap;
     using Infragistics.Olap.Data;
     using Infragistics.Olap.FlatData;
@@ -46,7 +47,9 @@ namespace WpfApplication1.Tests
         {
             this.Load();
             this.helper.FilterOption("BirthDate", "All", false);
-            this.helper.FilterOption("BirthDate", "12/1/1988", true);
+            // Loaded but collapsed: expanding it again loads nothing, so nothing may wait for a load.
+            this.helper.ExpandHierarchy(this.helper.GetFilterViewModel("BirthDate").FilterMembers[0], false);
+            Assert.True(Task.Run(() => this.helper.FilterOption("BirthDate", "12/1/1988", true)).Wait(10000));
             this.helper.FilterOption("AgeGroup", "All", false);
             this.helper.FilterOption(this.helper.GetFilterViewModel("Gender"), "F", false);
             this.Source.RefreshGrid();
@@ -73,6 +76,8 @@ namespace WpfApplication1.Tests
         {
             this.Load();
             IFilterMember all = this.helper.GetFilterViewModel("TypeCode").FilterMembers[0];
+            // A collapse loads nothing, so collapsing members never loaded may not wait for a load.
+            Assert.True(Task.Run(() => this.helper.ExpandHierarchy(all, false)).Wait(10000));
 
             this.helper.ExpandHierarchy(all, true);
             Assert.True(all.IsExpanded);
