@@ -141,9 +141,10 @@ namespace WpfApplication1
             if (f == null) { return; }
 
             
-            // A new handler is added on every call and never removed, so repeated calls on the
-            // same view model stack handlers.
-            f.LoadFilterMembersCompleted += (s, e) => _mre.Set();
+            // The handler is removed again once the members are set, so repeated calls on the
+            // same view model don't stack handlers.
+            System.EventHandler loaded = (s, e) => _mre.Set();
+            f.LoadFilterMembersCompleted += loaded;
 
             // When members are not loaded yet, nothing is selected, but CommitChanges still runs.
             if (f.FilterMembers != null)
@@ -153,6 +154,7 @@ namespace WpfApplication1
                     this.SetFilter(filter, value, set);
                 }
             }
+            f.LoadFilterMembersCompleted -= loaded;
             // Selection changes take effect only once they are committed.
             f.CommitChanges();
             return;
@@ -160,7 +162,8 @@ namespace WpfApplication1
 
         public void FilterOption(IFilterViewModel fvm, string value, bool set = true)
         {
-            fvm.LoadFilterMembersCompleted += (s, e) => _mre.Set();
+            System.EventHandler loaded = (s, e) => _mre.Set();
+            fvm.LoadFilterMembersCompleted += loaded;
 
             if (fvm.FilterMembers != null)
             {
@@ -169,6 +172,7 @@ namespace WpfApplication1
                     this.SetFilter(filter, value, set);
                 }
             }
+            fvm.LoadFilterMembersCompleted -= loaded;
             fvm.CommitChanges();
             return;
         }
