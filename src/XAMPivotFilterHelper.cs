@@ -14,9 +14,9 @@ namespace WpfApplication1
     public class XAMPivotFilterHelper<T>
     {
         /// <summary>
-        /// SetFilter and ExpandHierarchy replace this instance on every call. The
-        /// LoadFilterMembersCompleted lambdas read the field when the event fires, so they signal
-        /// whichever instance is current at that moment.
+        /// SetFilter and ExpandHierarchy replace this instance on every call, disposing the old
+        /// one. The LoadFilterMembersCompleted lambdas read the field when the event fires, so they
+        /// signal whichever instance is current at that moment.
         /// </summary>
         internal ManualResetEvent _mre;
         public Infragistics.Olap.FlatData.FlatDataSource FlatDataSource { get; set; }
@@ -33,6 +33,7 @@ namespace WpfApplication1
          ***********************************************************************/
         public void SetFilter(IFilterMember filter, string value, bool set)
         {
+            this._mre?.Dispose();
             this._mre = new ManualResetEvent(false);
 
             // The caption must equal value exactly, using case-sensitive ordinal string
@@ -99,6 +100,7 @@ namespace WpfApplication1
 
         public void ExpandHierarchy(IFilterMember filter, bool value)
         {
+            this._mre?.Dispose();
             this._mre = new ManualResetEvent(false);
 
             // IsExpanded is assigned only when it differs, which avoids a redundant expand or
