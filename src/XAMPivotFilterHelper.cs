@@ -95,7 +95,7 @@ namespace WpfApplication1
                 }
             }
 
-            return (IFilterViewModel)null;
+            return null;
         }
 
         public void ExpandHierarchy(IFilterMember filter, bool value)
@@ -105,7 +105,7 @@ namespace WpfApplication1
 
             // IsExpanded is assigned only when it differs, which avoids a redundant expand or
             // collapse request.
-            if ((filter.IsExpanded != value))
+            if (filter.IsExpanded != value)
             {
                 filter.IsExpanded = value;
             }
