@@ -4,7 +4,6 @@ namespace WpfApplication1
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
-    using System.Linq.Expressions;
     using System.Windows;
     using Infragistics.Controls.Grids;
     using Infragistics.Olap.Data;
@@ -61,7 +60,6 @@ namespace WpfApplication1
             this.PeopleGrid.Loaded -= this.PeopleGrid_Loaded;
 
             // Get the PersonFlatDataSource from the window resources.
-            var ds = (FlatDataSource)this.FindResource("PersonFlatDataSource");
             this.FilterHelper.FlatDataSource = (FlatDataSource)this.FindResource("PersonFlatDataSource");
             this.PeopleGrid.DataSource = this.FilterHelper.FlatDataSource;
 
@@ -70,9 +68,6 @@ namespace WpfApplication1
 
             // Get the underlying data from the Person object.
             this.FilterHelper.FlatDataSource.ItemsSource = this.GetPeople();
-
-            Expression<Func<Person, string>> s1 = x => SortGender(x);
-            Expression<Func<Person, string>> s2 = x => SortTypeCode(x);
 
             // Begin the deferral of the updating until after the the removal of hierarchies is complete. 
             this.PeopleGrid.DataSource.DeferredLayoutUpdate = true;
